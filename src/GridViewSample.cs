@@ -3,8 +3,6 @@ namespace GridViewSample {
     using System.Collections.Specialized;
     using System.Windows;
     using System.Windows.Controls;
-    using System.Windows.Ink;
-    using System.Windows.Media.Animation;
     using System.Windows.Browser;
     using System.Windows.Threading;
     using System.Collections.ObjectModel;

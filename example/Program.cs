@@ -1,0 +1,1 @@
+System.Windows.Application.Run(new GridViewSample.App(), System.Console.Out);
