@@ -163,7 +163,7 @@ namespace System.Windows
         public static void Run(Application app, TextWriter screen)
         {
             app.Raise(() => app.Startup?.Invoke(app, new StartupEventArgs()));
-            app.Raise(() => app.RootVisual.Show());
+            app.Raise(() => app.RootVisual?.Show());
             Queue<Action> queue = Deployment.Current.Dispatcher.Queue;
             while (queue.Count > 0)
                 app.Raise(queue.Dequeue());
