@@ -145,6 +145,7 @@ namespace GridViewSample {
 
             // The handler is attached only after the initial sync, so the adds at 121 are not
             // pushed back into the inner grid.
+            this.Columns.CollectionChanged -= new NotifyCollectionChangedEventHandler(Columns_CollectionChanged);
             this.Columns.CollectionChanged += new NotifyCollectionChangedEventHandler(Columns_CollectionChanged);
         }
 
@@ -258,7 +259,8 @@ namespace GridViewSample {
             Style cellTemplate = (Style)e.NewValue;
             // The style is retargeted so it applies to the inner grid's cells rather than to the
             // type it was declared for.
-            cellTemplate.TargetType = typeof(Telerik.Windows.Controls.GridView.GridViewCell);
+            if (cellTemplate != null)
+                cellTemplate.TargetType = typeof(Telerik.Windows.Controls.GridView.GridViewCell);
 
             ((sender as DataGridColumn)._TelerikColumn as GridViewColumn).CellStyle = cellTemplate;
         }
