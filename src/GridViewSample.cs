@@ -87,7 +87,7 @@ namespace GridViewSample {
 
         public object ItemsSource
         {
-            get { return (object)base.GetValue(ItemsSourceProperty); }
+            get { return base.GetValue(ItemsSourceProperty); }
             set { base.SetValue(ItemsSourceProperty, value); }
         }
 
@@ -212,8 +212,7 @@ namespace GridViewSample {
                     this._TelerikGrid.Columns.Clear();
                     foreach (DataGridColumn item in this.Columns)
                     {
-                        column = (DataGridColumn)item;
-                        this._TelerikGrid.Columns.Add(column.EncapsulatedColumn);
+                        this._TelerikGrid.Columns.Add(item.EncapsulatedColumn);
                     }
                     break;
                 default:
@@ -262,7 +261,7 @@ namespace GridViewSample {
             if (cellTemplate != null)
                 cellTemplate.TargetType = typeof(Telerik.Windows.Controls.GridView.GridViewCell);
 
-            ((sender as DataGridColumn)._TelerikColumn as GridViewColumn).CellStyle = cellTemplate;
+            (sender as DataGridColumn)._TelerikColumn.CellStyle = cellTemplate;
         }
     }
 
