@@ -143,7 +143,7 @@ namespace GridViewSample {
                 this.Columns_CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             }
 
-            // The handler is attached only after the initial sync, so the adds at 121 are not
+            // The handler is attached only after the initial sync, so the adds above are not
             // pushed back into the inner grid.
             this.Columns.CollectionChanged -= new NotifyCollectionChangedEventHandler(Columns_CollectionChanged);
             this.Columns.CollectionChanged += new NotifyCollectionChangedEventHandler(Columns_CollectionChanged);
